@@ -292,9 +292,15 @@ namespace BreachExpansion
                     new PixelCollider()
                     {
                         CollisionLayer=CollisionLayer.HighObstacle,
+                        IsTrigger = true,
                     },
                 };
             forcer.transform.SetParent(extExists.transform);
+            // The forcer sits at the room's origin, so its warp_point is the room's landing spot.
+            forcer.AddComponent<FallForcer>();
+            GameObject ForcerWarpPoint = new GameObject("warp_point");
+            ForcerWarpPoint.transform.SetParent(forcer.transform);
+            ForcerWarpPoint.transform.localPosition = new Vector3(7.1875f, 15.0625f);
 
             GameObject RigidBodies = new GameObject("Rigid Bodies");
             RigidBodies.transform.SetParent(Module.AnnexRoom.transform);
