@@ -9,6 +9,8 @@ using UnityEngine;
 
 public static class Program
 {
+    private static float breachLoadedAt;
+
     /// <summary>
     /// Loads the plug-in as BepInEx does, starts the game manager, loads the Breach and spawns the
     /// players in the Breach, off the annex entrance.
@@ -19,6 +21,7 @@ public static class Program
         Engine.Step();
         new GameObject("GameManager").AddComponent<GameManager>();
         Engine.Step();
+        breachLoadedAt = Time.time;
         GameManager.Instance.LoadBreach();
         Engine.Step();
         GameManager.Instance.SpawnPlayer(new Vector2(60, 15));
@@ -49,6 +52,8 @@ public static class Program
                 Vector3 at = player.transform.position;
                 Console.WriteLine($"  {player.gameObject.name} at {Point(at)} in {at.GetAbsoluteRoom()?.Name ?? "no room"}, sprite {(player.m_renderer.enabled ? "shown" : "hidden")}, input {(player.IsInputOverridden ? "overridden" : "free")}");
             }
+            Transform ring = BreachUtility.Placed.Last().transform.Find("Exterior").Find("ExteriorSmoke");
+            Console.WriteLine($"  smoke ring turned to {ring.rotation.eulerAngles.z:0.00} degrees, {Time.time - breachLoadedAt:0.00} s after the Breach loaded");
         }
     }
 
