@@ -368,7 +368,7 @@ namespace UnityEngine
 
         internal static List<T> Live<T>() where T : class
         {
-            return objects.Where(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
+            return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
         }
 
         internal static void Resume(MonoBehaviour owner, IEnumerator routine)
