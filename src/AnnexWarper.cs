@@ -28,7 +28,8 @@ public class AnnexWarper : BraveBehaviour
     void HandleTriggerEntered(SpeculativeRigidbody specRigidbody, SpeculativeRigidbody sourceSpecRigidbody, CollisionData collisionData)
     {
         PlayerController component = specRigidbody.GetComponent<PlayerController>();
-        if (component != null)
+        // m_justWarped stops a second trigger while a warp is already running.
+        if (component != null && !m_justWarped)
         {
             // Hosted on Pixelator so the coroutine keeps running if this object is disabled.
             Pixelator.Instance.StartCoroutine(this.HandleWarpCooldown(component));

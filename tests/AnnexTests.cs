@@ -94,6 +94,19 @@ public class AnnexTests
     }
 
     [Fact]
+    public void APartnerSteppingOnTheEntranceDuringAWarpDoesNotWarpThePairAgain()
+    {
+        StartFresh(coop: true);
+        Player(0).transform.position = OnEntrance;
+        Engine.Run(0.05f);
+        Player(1).transform.position = OnEntrance;
+        Engine.Run(0.07f);
+        Player(0).transform.position = InRoom(20, 20);
+        Engine.Run(1f);
+        AssertAt(InRoom(20, 20), Player(0));
+    }
+
+    [Fact]
     public void ABodyThatIsNoPlayerOnTheEntranceWarpsNobody()
     {
         StartFresh();
