@@ -300,7 +300,7 @@ namespace BreachExpansion
             forcer.AddComponent<FallForcer>();
             GameObject ForcerWarpPoint = new GameObject("warp_point");
             ForcerWarpPoint.transform.SetParent(forcer.transform);
-            ForcerWarpPoint.transform.localPosition = new Vector3(7.1875f, 15.0625f);
+            ForcerWarpPoint.transform.localPosition = WarpPoint.transform.localPosition;
 
             GameObject RigidBodies = new GameObject("Rigid Bodies");
             RigidBodies.transform.SetParent(Module.AnnexRoom.transform);
