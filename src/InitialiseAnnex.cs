@@ -319,29 +319,29 @@ namespace BreachExpansion
                 // Every body gets the same object name, so the bodies cannot be told apart by
                 // name.
                 GameObject body = ItemBuilder.SpriteFromBundle(str, Module.expandedBreachSpriteCollection.GetSpriteIdByName(str), Module.expandedBreachSpriteCollection, new GameObject("Border Collider"));
-                var spri = body.GetComponent<tk2dSprite>();
-                spri.IsPerpendicular = false;
+                var bodySprite = body.GetComponent<tk2dSprite>();
+                bodySprite.IsPerpendicular = false;
                 // At -20 these sprites sit below the floor at -2 and the walls at -10.
-                spri.HeightOffGround = -20;
-                SpeculativeRigidbody forcerRigidbody2 = body.GetOrAddComponent<SpeculativeRigidbody>();
-                forcerRigidbody2.CollideWithOthers = true;
-                forcerRigidbody2.CollideWithTileMap = false;
-                forcerRigidbody2.Velocity = Vector2.zero;
-                forcerRigidbody2.MaxVelocity = Vector2.zero;
-                forcerRigidbody2.ForceAlwaysUpdate = false;
-                forcerRigidbody2.CanPush = false;
-                forcerRigidbody2.CanBePushed = false;
-                forcerRigidbody2.PushSpeedModifier = 1;
-                forcerRigidbody2.CanCarry = false;
-                forcerRigidbody2.CanBeCarried = false;
-                forcerRigidbody2.PreventPiercing = false;
-                forcerRigidbody2.SkipEmptyColliders = false;
-                forcerRigidbody2.RecheckTriggers = false;
-                forcerRigidbody2.UpdateCollidersOnRotation = false;
-                forcerRigidbody2.UpdateCollidersOnScale = false;
+                bodySprite.HeightOffGround = -20;
+                SpeculativeRigidbody bodyRigidbody = body.GetOrAddComponent<SpeculativeRigidbody>();
+                bodyRigidbody.CollideWithOthers = true;
+                bodyRigidbody.CollideWithTileMap = false;
+                bodyRigidbody.Velocity = Vector2.zero;
+                bodyRigidbody.MaxVelocity = Vector2.zero;
+                bodyRigidbody.ForceAlwaysUpdate = false;
+                bodyRigidbody.CanPush = false;
+                bodyRigidbody.CanBePushed = false;
+                bodyRigidbody.PushSpeedModifier = 1;
+                bodyRigidbody.CanCarry = false;
+                bodyRigidbody.CanBeCarried = false;
+                bodyRigidbody.PreventPiercing = false;
+                bodyRigidbody.SkipEmptyColliders = false;
+                bodyRigidbody.RecheckTriggers = false;
+                bodyRigidbody.UpdateCollidersOnRotation = false;
+                bodyRigidbody.UpdateCollidersOnScale = false;
                 // Each body gets two colliders. LowObstacle stops movement and BulletBlocker stops
                 // projectiles, so the borders hold back both players and shots.
-                forcerRigidbody2.PixelColliders = new List<PixelCollider>
+                bodyRigidbody.PixelColliders = new List<PixelCollider>
                 {
                     new PixelCollider
                     {
