@@ -203,11 +203,11 @@ namespace BreachExpansion
 
             // Groups the backdrop pieces (water, sky, smoke ring and fall forcer) under one
             // parent. The distant structures stay directly under the room.
-            GameObject extExists = new GameObject("Exterior");
-            extExists.transform.SetParent(Module.AnnexRoom.transform);
+            GameObject exterior = new GameObject("Exterior");
+            exterior.transform.SetParent(Module.AnnexRoom.transform);
 
             GameObject extWater = ItemBuilder.SpriteFromBundle("exterior_water", Module.expandedBreachSpriteCollection.GetSpriteIdByName("exterior_water"), Module.expandedBreachSpriteCollection, new GameObject("ExteriorWater"));
-            extWater.transform.SetParent(extExists.transform);
+            extWater.transform.SetParent(exterior.transform);
             extWater.transform.localPosition = new Vector3(43.875f, 6.875f);
             extWater.GetComponent<MeshRenderer>().lightProbeUsage = UnityEngine.Rendering.LightProbeUsage.Off;
             var extWaterSprite = extWater.GetComponent<tk2dSprite>();
@@ -236,7 +236,7 @@ namespace BreachExpansion
                 extWaterSprite.renderer.material = mat;
             }
             GameObject extSky = ItemBuilder.SpriteFromBundle("exterior_sky", Module.expandedBreachSpriteCollection.GetSpriteIdByName("exterior_sky"), Module.expandedBreachSpriteCollection, new GameObject("ExteriorSky"));
-            extSky.transform.SetParent(extExists.transform);
+            extSky.transform.SetParent(exterior.transform);
             extSky.transform.localPosition = new Vector3(45.5625f, 22.125f);
             extSky.GetComponent<MeshRenderer>().lightProbeUsage = UnityEngine.Rendering.LightProbeUsage.Off;
             var extSkySprite = extSky.GetComponent<tk2dSprite>();
@@ -246,7 +246,7 @@ namespace BreachExpansion
             extSkySprite.IsPerpendicular = false;
 
             GameObject extSmoke = ItemBuilder.SpriteFromBundle("smokering", Module.expandedBreachSpriteCollection.GetSpriteIdByName("smokering"), Module.expandedBreachSpriteCollection, new GameObject("ExteriorSmoke"));
-            extSmoke.transform.SetParent(extExists.transform);
+            extSmoke.transform.SetParent(exterior.transform);
             extSmoke.transform.localPosition = new Vector3(60.8125f, 38.5f);
             extSmoke.GetComponent<MeshRenderer>().lightProbeUsage = UnityEngine.Rendering.LightProbeUsage.Off;
             var extSmokeSprite = extSmoke.GetComponent<tk2dSprite>();
@@ -295,7 +295,7 @@ namespace BreachExpansion
                         IsTrigger = true,
                     },
                 };
-            forcer.transform.SetParent(extExists.transform);
+            forcer.transform.SetParent(exterior.transform);
             // The forcer sits at the room's origin, so its warp_point is the room's landing spot.
             forcer.AddComponent<FallForcer>();
             GameObject ForcerWarpPoint = new GameObject("warp_point");
