@@ -51,10 +51,10 @@ namespace BreachExpansion
                         IsTrigger = true
                     }
                 };
-            AnnexWarper OutWarperClass = OutWarperTrigger.AddComponent<AnnexWarper>();
+            AnnexWarper OutWarper = OutWarperTrigger.AddComponent<AnnexWarper>();
             // Marks this trigger as the exit. The hub entrance in Module adds the same component
             // but leaves WarpOut unset.
-            OutWarperClass.WarpOut = true;
+            OutWarper.WarpOut = true;
             // The sprite name string and the id lookup must name the same sprite in the
             // collection.
             GameObject floor = ItemBuilder.SpriteFromBundle("floors_001", Module.expandedBreachSpriteCollection.GetSpriteIdByName("floors_001"), Module.expandedBreachSpriteCollection, new GameObject("Floor"));
